@@ -45,6 +45,17 @@ namespace Quariza.Tests
 			AssertEntry(entries[2], EventLogEntryType.Error, 300, 4, "disk\nfull");
 		}
 
+		[Fact]
+		public void GetMessageStringForMessageIDFillsTheInsertionStrings()
+		{
+			string messages = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Messages.dll");
+			CustomEventLog log = new CustomEventLog(m_Source, messages);
+
+			Assert.Equal("Disk C: is 90% full.\r\nCheck C:.\n", log.GetMessageStringForMessageID(100, new string[] { "C:", "90" }));
+			Assert.Equal("", CustomEventLog.GetMessageStringForMessageID(101, messages, new string[0]));
+			Assert.Equal("", CustomEventLog.GetMessageStringForMessageID(100, messages + ".missing", new string[0]));
+		}
+
 		private static void AssertEntry(EventLogEntry entry, EventLogEntryType type, long id, short category, string message)
 		{
 			Assert.Equal(type, entry.EntryType);
