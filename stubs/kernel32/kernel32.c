@@ -222,6 +222,7 @@ unsigned int FormatMessage(unsigned int dwFlags, void *lpSource, unsigned int dw
 		length += pieceLength;
 	}
 	if (nSize > 0 && lpBuffer) lpBuffer[length] = '\0';
+	if (text == NULL) return 0;
 	free(text);
-	return text ? length : 0;
+	return length;
 }
