@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using System.IO;
 using Quariza.Utils;
 using Xunit;
 
@@ -15,6 +16,17 @@ namespace Quariza.Tests
 
 			Assert.Equal("Settings.ini", settings["configFilePath"]);
 			Assert.Null(configuration.GetConfig("NotDeclared"));
+		}
+
+		[Fact]
+		public void GetConfigReadsTheFileOfTheGivenPath()
+		{
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, "<configuration><appSettings><add key=\"source\" value=\"given file\" /></appSettings></configuration>");
+
+			System.Configuration.AppSettingsSection settings = (System.Configuration.AppSettingsSection)new Configuration(file).GetConfig("appSettings");
+
+			Assert.Equal("given file", settings.Settings["source"].Value);
 		}
 	}
 }

@@ -10,8 +10,7 @@ namespace Quariza.Utils
 	public class Configuration : IConfiguration
 	{
 		/// <summary>
-		/// Only stored; GetConfig always reads the running application's configuration file,
-		/// whatever this path holds.
+		/// The configuration file GetConfig reads; null for the running application's own.
 		/// </summary>
 		private string m_Path;
 
@@ -57,7 +56,16 @@ namespace Quariza.Utils
 		public object GetConfig(string section)
 		{
 			// Returns null when the section is not declared in the configuration file.
-			return ConfigurationManager.GetSection(section);			
+			if (m_Path == null)
+			{
+				return ConfigurationManager.GetSection(section);			
+			}
+
+			// From a given file the section comes as System.Configuration's own object for it, e.g.
+			// an AppSettingsSection for appSettings.
+			ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
+			fileMap.ExeConfigFilename = m_Path;
+			return ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None).GetSection(section);
 		}
 
 
