@@ -37,8 +37,8 @@ namespace Quariza.Utils.COM
 		/// <param name="parameterCount">Number of parameters within the method</param>
 		public COMMethodParameters(int parameterCount)
 		{
-			// Both arrays have one entry per parameter, and InvokeMember needs their lengths to
-			// match.
+			// Both arrays have one entry per parameter; InvokeMethod hands on each OutPar slot as
+			// the by-reference flag of its argument.
 			m_Modifiers = new ParameterModifier[parameterCount];
 			m_Values = new object[parameterCount];
 
@@ -224,24 +224,35 @@ namespace Quariza.Utils.COM
 		public object InvokeMethod(string methodName, COMMethodParameters parameters)
 		{		
 			object returnValue = null;
+			// A late-bound COM call takes a single modifier with one by-reference flag per
+			// argument; an argument goes by reference when its OutPar slot is set.
+			ParameterModifier[] byRefModifiers = null;
+			if (parameters.Values.Length > 0)
+			{
+				ParameterModifier byRef = new ParameterModifier(parameters.Values.Length);
+				for (int i = 0; i < parameters.Values.Length; i++)
+				{
+					byRef[i] = parameters.Modifiers[i][1];
+				}
+				byRefModifiers = new ParameterModifier[] { byRef };
+			}
+
 			try
 			{
-				// Values and Modifiers go in by reference, so ByRef results land back in the
-				// parameters object.
+				// Values go in by reference, so ByRef results land back in the parameters object.
 				returnValue = m_COMType.InvokeMember(methodName,
 					BindingFlags.InvokeMethod,
 					null,
 					m_COMObject,
 					parameters.Values, 
-					parameters.Modifiers, 
+					byRefModifiers, 
 					null, 
 					null);
 			}
-			catch(Exception ex)
+			catch(Exception)
 			{
-				// Any failure is dropped here and the caller gets null, the same as a method with
-				// no return value.
-				string exceptionMessage = ex.Message;
+				// A failure reaches the caller, so it is not taken for a method with no return value.
+				throw;
 			}
 			return returnValue;
 		}
