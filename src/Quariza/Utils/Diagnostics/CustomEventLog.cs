@@ -109,7 +109,7 @@ namespace Quariza.Utils.Diagnostics
 					// With ARGUMENT_ARRAY, %1 in the message takes insertionStrings[0], %2 takes
 					// [1], and so on; a language id of 0 lets the system pick the language.
 					NativeMethods.FormatMessage(
-						(uint)(NativeMethods.FORMAT_MESSAGE_FROM_HMODULE | NativeMethods.FORMAT_MESSAGE_ARGUMENT_ARRAY),
+						NativeMethods.FORMAT_MESSAGE_FROM_HMODULE | NativeMethods.FORMAT_MESSAGE_ARGUMENT_ARRAY,
 						libHandle,
 						eventId,
 						0,
