@@ -118,8 +118,7 @@ namespace Utilities
                 cultureName = Thread.CurrentThread.CurrentUICulture.Name;
             }
 
-            string folderName = MapSupportedLanguageToFolderName(cultureName);
-            return folderName;
+            return MapSupportedLanguageToFolderName(cultureName);
         
         }
 
