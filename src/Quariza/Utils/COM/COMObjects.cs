@@ -223,7 +223,6 @@ namespace Quariza.Utils.COM
 		/// <returns>Return value of the COM Object method</returns>
 		public object InvokeMethod(string methodName, COMMethodParameters parameters)
 		{		
-			object returnValue = null;
 			// A late-bound COM call takes a single modifier with one by-reference flag per
 			// argument; an argument goes by reference when its OutPar slot is set.
 			ParameterModifier[] byRefModifiers = null;
@@ -237,24 +236,16 @@ namespace Quariza.Utils.COM
 				byRefModifiers = new ParameterModifier[] { byRef };
 			}
 
-			try
-			{
-				// Values go in by reference, so ByRef results land back in the parameters object.
-				returnValue = m_COMType.InvokeMember(methodName,
-					BindingFlags.InvokeMethod,
-					null,
-					m_COMObject,
-					parameters.Values, 
-					byRefModifiers, 
-					null, 
-					null);
-			}
-			catch(Exception)
-			{
-				// A failure reaches the caller, so it is not taken for a method with no return value.
-				throw;
-			}
-			return returnValue;
+			// Values go in by reference, so ByRef results land back in the parameters object; a
+			// failure reaches the caller.
+			return m_COMType.InvokeMember(methodName,
+				BindingFlags.InvokeMethod,
+				null,
+				m_COMObject,
+				parameters.Values, 
+				byRefModifiers, 
+				null, 
+				null);
 		}
 
 		/// <summary>
